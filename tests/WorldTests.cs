@@ -116,9 +116,9 @@ public class FollowTests
             new FollowTargetSwitcher.TargetId { id = "a", target = second },
         }));
         g.GetComponent<FollowTargetSwitcher>().ChangeTarget("a");
-        Assert.Equal(first, g.GetComponent<FollowTarget>().target);
+        Assert.Same(first, g.GetComponent<FollowTarget>().target);
         g.GetComponent<FollowTargetSwitcher>().ChangeTarget("b");
-        Assert.Equal(first, g.GetComponent<FollowTarget>().target);
+        Assert.Same(first, g.GetComponent<FollowTarget>().target);
     }
 }
 
