@@ -11,9 +11,10 @@ using Object = UnityEngine.Object;
 public class GameScene
 {
     public const float FrameTime = 1 / 60f;
+    static readonly Vector3 PrometheusPlace = new Vector3(81, 8, 0);
     public const string Commands = "commands: wait S | press space | click play | click quit | click who";
 
-    public GameObject eagle, endMenu;
+    public GameObject eagle, endMenu, prometheus;
     public Transform nest, pumpkin;
     public FollowTarget cameraFollow;
     public RectTransform meter, pointer;
@@ -91,8 +92,8 @@ public class GameScene
         action.tagToMatch = "Player";
         action.actionOnEnter.AddListener(s.eagle.GetComponent<Eagle>().GotToObserver);
 
-        var prometheus = Make("Prometheus", new Vector3(81, 8, 0), null, typeof(PrometheusShake));
-        Set(prometheus.GetComponent<PrometheusShake>(), ("maxPosChange", new Vector3(0.2f, 0.2f, 0.2f)), ("maxRotChange", new Vector3(4, 4, 4)));
+        var prometheus = s.prometheus = Make("Prometheus", PrometheusPlace, null, typeof(PrometheusShake));
+        Set(prometheus.GetComponent<PrometheusShake>(), ("maxPosChange", new Vector3(0.6f, 0.6f, 0.6f)), ("maxRotChange", new Vector3(4, 4, 4)));
         var wrist = Make("Wrist", new Vector3(81.5f, 9.5f, 0), prometheus.transform, typeof(LineRenderer), typeof(Chain));
         Set(wrist.GetComponent<Chain>(), ("lr", wrist.GetComponent<LineRenderer>()), ("elongateGeneratedSticks", 1.2f), ("points", new List<Chain.Point>
         {
@@ -190,8 +191,9 @@ public class GameScene
     public float PointerPlace => pointer.anchoredPosition.x / (meter.rect.width / 2);
 
     public string Status() => string.Format(CultureInfo.InvariantCulture,
-        "t={0:F2}s eagle={1} camera->{2} meter={3} pumpkin={4}/{5} music={6} endmenu={7}",
+        "t={0:F2}s eagle={1} camera->{2} meter={3} pumpkin={4}/{5} music={6} endmenu={7} prometheus moved {8:F2}",
         Time.time, eagle.transform.position, cameraFollow.target ? cameraFollow.target.name : "none",
         MeterShown ? $"on pointer {PointerPlace.ToString("+0.00;-0.00", CultureInfo.InvariantCulture)}" : "off",
-        PiecesShown, pumpkin.childCount, music.clip ? music.clip.name : "none", endMenu.activeSelf ? "on" : "off");
+        PiecesShown, pumpkin.childCount, music.clip ? music.clip.name : "none", endMenu.activeSelf ? "on" : "off",
+        Vector3.Distance(prometheus.transform.position, PrometheusPlace));
 }
