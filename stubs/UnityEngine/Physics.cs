@@ -68,9 +68,10 @@ namespace UnityEngine
         /// with a rigidbody start or stop overlapping.</summary>
         internal static void Step()
         {
+            var spheres = Spheres().ToList();
             var now = new HashSet<(SphereCollider, SphereCollider)>(
-                from a in Spheres()
-                from b in Spheres()
+                from a in spheres
+                from b in spheres
                 where a != b && a.isTrigger && b.attachedRigidbody
                       && Vector3.Distance(a.transform.position, b.transform.position) < a.radius + b.radius
                 select (a, b));
