@@ -114,7 +114,8 @@ public class SplitMesh : MonoBehaviour
 
         int tries = 0;
 
-        // Adds children until there is one per part; existing children are reused as they are.
+        // Adds children until there is one per part; existing children are reused, and given below the
+        // mesh components they lack.
         while (transform.childCount < parts.Count)
         {
             GameObject newPart = new GameObject("Part", typeof(MeshFilter), typeof(MeshRenderer));
@@ -167,11 +168,20 @@ public class SplitMesh : MonoBehaviour
         for (int i = 0; i < parts.Count; i++)
         {
             transform.GetChild(i).transform.localPosition = Vector3.zero;
+            if (!transform.GetChild(i).GetComponent<MeshFilter>())
+            {
+                transform.GetChild(i).gameObject.AddComponent<MeshFilter>();
+            }
+            if (!transform.GetChild(i).GetComponent<MeshRenderer>())
+            {
+                transform.GetChild(i).gameObject.AddComponent<MeshRenderer>();
+            }
             Part part = parts[i];
             Mesh m = new Mesh();
             m.name = "Part";
-            // Each piece keeps the full vertex and UV arrays, so indices from the source triangles
-            // stay valid.
+            // Each piece keeps the full vertex and UV arrays and the index format, so indices from the
+            // source triangles stay valid.
+            m.indexFormat = mf.sharedMesh.indexFormat;
             m.vertices = mf.sharedMesh.vertices;
             m.triangles = part.connected.ToArray();
             m.uv = mf.sharedMesh.uv;

@@ -10,8 +10,8 @@ public class TriggerActionWithTriggerCollider : MonoBehaviour
     private void OnTriggerEnter(Collider collision)
     {
         // An empty tag matches everything; otherwise the tag is read from the collider's attached
-        // rigidbody object.
-        if (string.IsNullOrEmpty(tagToMatch) || collision.attachedRigidbody.gameObject.CompareTag(tagToMatch))
+        // rigidbody object, or from the collider's own object when it has no rigidbody.
+        if (string.IsNullOrEmpty(tagToMatch) || (collision.attachedRigidbody ? collision.attachedRigidbody.gameObject : collision.gameObject).CompareTag(tagToMatch))
         {
             actionOnEnter.Invoke();
         }
@@ -19,7 +19,7 @@ public class TriggerActionWithTriggerCollider : MonoBehaviour
 
     private void OnTriggerExit(Collider collision)
     {
-        if (string.IsNullOrEmpty(tagToMatch) || collision.attachedRigidbody.gameObject.CompareTag(tagToMatch))
+        if (string.IsNullOrEmpty(tagToMatch) || (collision.attachedRigidbody ? collision.attachedRigidbody.gameObject : collision.gameObject).CompareTag(tagToMatch))
         {
             actionOnExit.Invoke();
         }

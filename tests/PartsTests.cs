@@ -156,5 +156,25 @@ public class EditorToolTests
         }
     }
 
+    [Fact]
+    public void SplitFillsPlainChildrenAndKeepsAMeshOver65535Vertices()
+    {
+        MonoBehaviour.UnloadScene();
+        var model = new GameObject("Model", typeof(MeshFilter), typeof(SplitMesh));
+        new GameObject("Plain").transform.parent = model.transform;
+        model.GetComponent<MeshFilter>().sharedMesh = new Mesh
+        {
+            indexFormat = UnityEngine.Rendering.IndexFormat.UInt32,
+            vertices = Enumerable.Range(0, 70000).Select(i => new Vector3(i, 0, 0)).ToArray(),
+            triangles = new[] { 0, 1, 69999 },
+        };
+        model.GetComponent<SplitMesh>().Split();
+        foreach (Transform piece in model.transform)
+        {
+            Assert.Equal(70000, piece.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+            Assert.NotNull(piece.GetComponent<MeshRenderer>());
+        }
+    }
+
     static IEnumerable<string> Triangles(int[] t) => Enumerable.Range(0, t.Length / 3).Select(i => $"{t[i * 3]} {t[i * 3 + 1]} {t[i * 3 + 2]}");
 }

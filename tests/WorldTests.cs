@@ -153,5 +153,13 @@ public class TriggerTests
         action.tagToMatch = "";
         Pass();
         Assert.Equal((2, 2), (enters, exits));
+
+        // A trigger with a rigidbody of its own, entered by a tagged sphere with none.
+        action.tagToMatch = "Player";
+        trigger.AddComponent<Rigidbody>();
+        body = GameScene.Make("Loose", new Vector3(5, 1, 0), null, typeof(SphereCollider));
+        body.tag = "Player";
+        Pass();
+        Assert.Equal((3, 3), (enters, exits));
     }
 }

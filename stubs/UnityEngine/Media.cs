@@ -2,11 +2,32 @@
 // renderer and no sound device here: an AudioSource prints a line for each clip it plays instead.
 using System;
 
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16, UInt32 }
+}
+
 namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
+        Vector3[] points = new Vector3[0];
+
+        public Rendering.IndexFormat indexFormat { get; set; }
+
+        /// <summary>As in Unity, 16-bit indices reach 65535 vertices at most: more are refused.</summary>
+        public Vector3[] vertices
+        {
+            get => points;
+            set
+            {
+                if (indexFormat == Rendering.IndexFormat.UInt16 && value.Length > 65535)
+                    Debug.LogError("Mesh.vertices is too large for 16-bit indices.");
+                else
+                    points = value;
+            }
+        }
+
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
 

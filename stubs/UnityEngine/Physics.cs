@@ -64,15 +64,15 @@ namespace UnityEngine
 
         static IEnumerable<SphereCollider> Spheres() => Object.FindObjectsOfType(typeof(SphereCollider)).Cast<SphereCollider>();
 
-        /// <summary>The fixed step's trigger messages, sent to both objects: a trigger sphere and one
-        /// with a rigidbody start or stop overlapping.</summary>
+        /// <summary>The fixed step's trigger messages, sent to both objects: a trigger sphere and another
+        /// sphere, one of the two with a rigidbody, start or stop overlapping.</summary>
         internal static void Step()
         {
             var spheres = Spheres().ToList();
             var now = new HashSet<(SphereCollider, SphereCollider)>(
                 from a in spheres
                 from b in spheres
-                where a != b && a.isTrigger && b.attachedRigidbody
+                where a != b && a.isTrigger && (a.attachedRigidbody || b.attachedRigidbody)
                       && Vector3.Distance(a.transform.position, b.transform.position) < a.radius + b.radius
                 select (a, b));
             foreach (var (a, b) in now.Except(touching).ToList()) Send(a, b, "OnTriggerEnter");
