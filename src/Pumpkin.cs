@@ -95,9 +95,9 @@ public class Pumpkin : MonoBehaviour
         {
             // Random.Range with ints returns 0 to 3, so a step can add nothing and filling spreads
             // over several physics steps.
-            float condition = Mathf.Min(f, Random.Range(0, 4));
-            completion += condition;
-            f -= condition;
+            float step = Mathf.Min(f, Random.Range(0, 4));
+            completion += step;
+            f -= step;
             yield return new WaitForFixedUpdate();
         }
     }
