@@ -84,7 +84,7 @@ public class Eagle : MonoBehaviour
         bloodDropsParticles.Play();
         prometheusShake.Shake();
         // Integer Random.Range excludes its max, so this picks clips uh0 to uh6.
-        SoundsScript.Instance.PlaySound("uh" + Random.Range(0, 7) + "");
+        SoundsScript.Instance.PlaySound("uh" + Random.Range(0, 7));
         while ((transform.position - observerPosition.position).sqrMagnitude > 0.5f)
         {
             transform.position = Vector3.Lerp(transform.position, observerPosition.position, Time.deltaTime * 7);
